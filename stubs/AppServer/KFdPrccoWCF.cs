@@ -65,6 +65,10 @@ namespace AppServer
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
+            if (CommandText == null)
+            {
+                throw new FaultException("El texto del comando es nulo");
+            }
             RecsOut = Count;
             return Proveedor(ProviderName, Count, Options, CommandText, Params, OwnerData);
         }

@@ -31,6 +31,11 @@ namespace AppServer
             return arreglo == null ? Convert.ToString(valor) : string.Join(",", arreglo.Select(Texto));
         }
 
+        private static string Dato(object[] datos, int indice)
+        {
+            return datos.Length > indice ? Convert.ToString(datos[indice]) : "";
+        }
+
         private string Proveedor(string ProviderName, params object[] partes)
         {
             if (string.IsNullOrEmpty(ProviderName))
@@ -42,8 +47,8 @@ namespace AppServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            string user = pDataIN.Length > 0 ? Convert.ToString(pDataIN[0]) : "";
-            string password = pDataIN.Length > 1 ? Convert.ToString(pDataIN[1]) : "";
+            string user = Dato(pDataIN, 0);
+            string password = Dato(pDataIN, 1);
             if (user == "" || password == "")
             {
                 pDataOUT = new object[0];
@@ -135,7 +140,7 @@ namespace AppServer
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            string sql = pDataIN.Length > 0 ? Convert.ToString(pDataIN[0]) : "";
+            string sql = Dato(pDataIN, 0);
             if (sql.Trim() == "")
             {
                 throw new FaultException("El texto SQL esta vacio");

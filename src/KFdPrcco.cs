@@ -25,8 +25,8 @@ namespace KFdPrccoBD
         /// </summary>
         private KFdPrccoBD.ServiceReference.IKFdPrccoWCF com;
         /// <summary>
-        /// The fixed text sent to the client when a call has no reconnect path and fails on a
-        /// timeout or a lost connection.
+        /// The fixed text sent to the client when a call fails on a timeout or a lost connection
+        /// and is not retried.
         /// </summary>
         String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         /// <summary>
@@ -63,8 +63,9 @@ namespace KFdPrccoBD
         }
 
         /// <summary>
-        /// A lost connection or a timeout triggers one reconnect and one retry. An exception from
-        /// the retry escapes without being wrapped as a COMException.
+        /// A lost connection or a timeout triggers one reconnect, but the delta is not sent again,
+        /// since the server may already have applied it: the client gets a COMException. An
+        /// exception from the reconnect escapes without being wrapped as a COMException.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -86,31 +87,15 @@ namespace KFdPrccoBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex_01.Message);
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException ex_02)
             {
                 InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result != null)
-                {
-                    return result;
-                }
-                else
-                {
-                    return System.DBNull.Value;
-                }
+                throw new System.Runtime.InteropServices.COMException(ex_02.GetType().FullName + Message);
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex_03)
             {
                 InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result != null)
-                {
-                    return result;
-                }
-                else
-                {
-                    return System.DBNull.Value;
-                }
+                throw new System.Runtime.InteropServices.COMException(ex_03.GetType().FullName + Message);
             }
             catch (System.Exception exc_06)
             {
@@ -323,12 +308,17 @@ namespace KFdPrccoBD
         }
 
         /// <summary>
-        /// Replaces the channel with a new one. The earlier channel is not closed here.
+        /// Replaces the channel with a new one. The earlier channel, which may have faulted, is
+        /// aborted first.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             this.g_valueA = valueA;
             this.g_valueB=valueB;
+            if (this.com != null)
+            {
+                ((IClientChannel)this.com).Abort();
+            }
             this.com = new ServiceWrapper<IKFdPrccoWCF>(valueA, valueB).Channel;
         }
 
@@ -554,8 +544,9 @@ namespace KFdPrccoBD
         }
 
         /// <summary>
-        /// A lost connection or a timeout triggers one reconnect and one retry. An exception from
-        /// the retry escapes unwrapped.
+        /// A lost connection or a timeout triggers one reconnect, but the statement is not run
+        /// again, since the server may already have run it: the client gets a COMException. An
+        /// exception from the reconnect escapes unwrapped.
         /// </summary>
         [return: MarshalAs(UnmanagedType.I4)]
         public int EjecutarSQL(Object pDataIN, out object pDataOUT, out string pStError)
@@ -575,31 +566,15 @@ namespace KFdPrccoBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex_01.Message);
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException ex_02)
             {
                 InicializaServer();
-                // The input is cast again because the array from the try block is out of scope in
-                // this catch.
-                object[] _pDataIn = (object[])pDataIN;
-
-                object[] arrData;
-
-                int result = this.com.EjecutarSQL(_pDataIn, out arrData, out pStError);
-                pDataOUT = arrData;
-                return result;
+                throw new System.Runtime.InteropServices.COMException(ex_02.GetType().FullName + "  " + Message);
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex_03)
             {
                 InicializaServer();
-
-                object[] _pDataIn = (object[])pDataIN;
-
-                object[] arrData;
-
-                int result = this.com.EjecutarSQL(_pDataIn, out arrData, out pStError);
-                pDataOUT = arrData;
-                return result;
-
+                throw new System.Runtime.InteropServices.COMException(ex_03.GetType().FullName + "  " + Message);
             }
             catch (System.Exception exc_06)
             {

@@ -189,12 +189,18 @@ public class KFdPrccoTests : IDisposable
         object parametros = "p";
         object owner = "o";
         Assert.Equal("ana|C|1|0||p|o", cliente.AS_GetRecords("C", 1, out n, 0, null, ref parametros, ref owner));
+        // A delta or a statement is not sent again, since the server may have applied it: the
+        // client is told, and its next call goes through the rebuilt channel.
         Reiniciar();
+        COMException delta = Assert.Throws<COMException>(() => cliente.AS_ApplyUpdates("C", "d", 0, out n, ref owner));
+        Assert.Contains("El tiempo de inactividad ha sido superado", delta.Message);
         Assert.Equal(DBNull.Value, cliente.AS_ApplyUpdates("C", "d", 0, out n, ref owner));
         Assert.Equal("ana|C|d|0", owner);
         Reiniciar();
         object filas;
         string error;
+        COMException sql = Assert.Throws<COMException>(() => cliente.EjecutarSQL(new object[] { "SELECT 1" }, out filas, out error));
+        Assert.Contains("El tiempo de inactividad ha sido superado", sql.Message);
         cliente.EjecutarSQL(new object[] { "SELECT 1" }, out filas, out error);
         Assert.Equal(new object[] { "ana|SELECT 1" }, filas);
 

@@ -12,7 +12,7 @@ namespace KFdPrccoBD
     [Guid("3AD42B22-CD84-43F6-AB1E-0961E3D01469")]
     public interface IKFdPrcco 
     {
-        void Set_Appserver(string valueA, string valueB); 
+        void Set_Appserver(string host, string port); 
 
         /// <summary>
         /// Returns a 32-bit status. 1 means login failed, as InicializaServer reads it.

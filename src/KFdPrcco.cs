@@ -40,8 +40,8 @@ namespace KFdPrccoBD
         /// The two Set_Appserver arguments, kept so a reconnect can rebuild the channel to the same
         /// server.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public KFdPrcco()
         {
@@ -53,7 +53,7 @@ namespace KFdPrccoBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(this.g_valueA, this.g_valueB);
+            Set_Appserver(this.g_host, this.g_port);
             // A login result of 1 counts as failure. ProgramLogin returns 0 when the login call
             // itself loses the connection, so the reconnect carries on and the retried call fails.
             if (this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)
@@ -311,15 +311,15 @@ namespace KFdPrccoBD
         /// Replaces the channel with a new one. The earlier channel, which may have faulted, is
         /// aborted first.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            this.g_valueA = valueA;
-            this.g_valueB=valueB;
+            this.g_host = host;
+            this.g_port=port;
             if (this.com != null)
             {
                 ((IClientChannel)this.com).Abort();
             }
-            this.com = new ServiceWrapper<IKFdPrccoWCF>(valueA, valueB).Channel;
+            this.com = new ServiceWrapper<IKFdPrccoWCF>(host, port).Channel;
         }
 
         /// <summary>

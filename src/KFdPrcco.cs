@@ -334,9 +334,8 @@ namespace KFdPrccoBD
                 // Stored before the call, so a later reconnect replays this payload even if this
                 // login fails.
                 g_data_in = p_data_in;
-                object[] _p_data_in = (object[])p_data_in;
                 object[] arrData;
-                int result = this.com.ProgramLogin(_p_data_in, out arrData, out p_txtError); 
+                int result = this.com.ProgramLogin((object[])p_data_in, out arrData, out p_txtError); 
                 p_data_out = arrData;
                 return result;
             }
@@ -466,9 +465,8 @@ namespace KFdPrccoBD
             {
                 // The cast is inside the try, so a non-array argument is reported as a
                 // COMException carrying the InvalidCastException type name.
-                object[] _pArrPrograma = (object[])pArrPrograma;
                 object[] arrData;
-                this.com.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out arrData);
+                this.com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out arrData);
                 pDataOUT = arrData;
             }
             catch (System.ServiceModel.FaultException ex_01)
@@ -494,9 +492,7 @@ namespace KFdPrccoBD
         {
             try
             {
-                object[] _PDataIn = (object[])pDataIN;
-                int result = this.com.GenerarRMT(_PDataIn);
-                return result;
+                return this.com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex_01)
             {
@@ -521,8 +517,7 @@ namespace KFdPrccoBD
         {
             try
             {
-                object[] _pDataIn = (object[])pDataIN;
-                this.com.AsignaEmpresa(_pDataIn);
+                this.com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex_01)
             {
@@ -553,10 +548,8 @@ namespace KFdPrccoBD
         {
             try
             {
-                object[] _pDataIn = (object[])pDataIN;
-
                 object[] arrData;
-                int result = this.com.EjecutarSQL(_pDataIn, out arrData, out pStError);
+                int result = this.com.EjecutarSQL((object[])pDataIN, out arrData, out pStError);
                 pDataOUT = arrData;
                 return result;
 

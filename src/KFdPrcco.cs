@@ -115,7 +115,7 @@ namespace KFdPrccoBD
             }
             if (Params is DBNull)
             {
-                // DBNull becomes a one-element array holding an empty string, for example { "" }.
+                // DBNull becomes a one-element array holding an empty string: { "" }.
                 Params = "";
             }
             object[] arrParams;
@@ -576,7 +576,7 @@ namespace KFdPrccoBD
         }
 
         /// <summary>
-        /// Empty handler, and no code shown here attaches it to the channel.
+        /// Empty handler, and nothing attaches it to the channel.
         /// </summary>
         private void OnChannelFaulted(object sender, EventArgs e)
         {
